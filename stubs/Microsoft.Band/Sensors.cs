@@ -40,13 +40,13 @@ namespace Microsoft.Band.Sensors
 
         public async Task<bool> RequestUserConsentAsync()
         {
-            var allow = new UICommand("Allow");
+            const string Allow = "Allow";
             var dialog = new MessageDialog("Allow this app to read your heart rate from the Band?");
-            dialog.Commands.Add(allow);
+            dialog.Commands.Add(new UICommand(Allow));
             dialog.Commands.Add(new UICommand("Decline"));
             dialog.CancelCommandIndex = 1;
             IUICommand answer = await dialog.ShowAsync();
-            this.consent = answer == allow ? UserConsent.Granted : UserConsent.Declined;
+            this.consent = answer.Label == Allow ? UserConsent.Granted : UserConsent.Declined;
             return this.consent == UserConsent.Granted;
         }
 
