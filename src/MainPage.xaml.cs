@@ -105,12 +105,23 @@ namespace BandApp1
         private async void BtnStartHrClick(object sender, RoutedEventArgs e)
         {
             // This starts the heart-rate stream. Readings reach the screen only if consent
-            // attached the ReadingChanged handler.
+            // attached the ReadingChanged handler. Until a band is connected there is nothing to
+            // start.
+            if (this.bandClient == null)
+            {
+                return;
+            }
+
             await this.bandClient.SensorManager.HeartRate.StartReadingsAsync();
         }
 
         private async void BtnStopHrClick(object sender, RoutedEventArgs e)
         {
+            if (this.bandClient == null)
+            {
+                return;
+            }
+
             await this.bandClient.SensorManager.HeartRate.StopReadingsAsync();
         }
 
@@ -136,9 +147,8 @@ namespace BandApp1
 
             IEnumerable<BandTile> tiles = await this.bandClient.TileManager.GetTilesAsync();
 
-            // Any tile already installed for this app counts. A new one is built only when none
-            // exists.
-            BandTile tile = tiles.FirstOrDefault();
+            // Only the tile with this ID counts. A new one is built only when it isn't installed.
+            BandTile tile = tiles.FirstOrDefault(t => t.TileId == tileId);
 
             if (tile == null)
             {
